@@ -218,6 +218,12 @@ namespace Jalnora.Security.API {
 	public partial class roleappprmloadredundancy__default : DataStoreHelperBase, IDataStoreHelper
 	{
 		private static CursorDef[] def;
+		public CursorDef[] getCursors( )
+		{
+			cursorDefinitions();
+			return def;
+		}
+
 		private void cursorDefinitions( )
 		{
 			if ( def == null )

@@ -444,6 +444,12 @@ namespace Jalnora.Security.API {
 	public partial class reorg__default : DataStoreHelperBase, IDataStoreHelper
 	{
 		private static CursorDef[] def;
+		public CursorDef[] getCursors( )
+		{
+			cursorDefinitions();
+			return def;
+		}
+
 		private void cursorDefinitions( )
 		{
 			if ( def == null )
