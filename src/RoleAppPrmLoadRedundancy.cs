@@ -113,6 +113,7 @@ namespace Jalnora.Security.API {
 					/* Using cursor ROLEAPPPRM4 */
 					pr_default.execute(2, new Object[] {A1RepId, A131AppId, A596AppPrmGUID});
 					A599AppPrmName = ROLEAPPPRM4_A599AppPrmName[0];
+					pr_default.close(2);
 					O599AppPrmName = A599AppPrmName;
 					A599AppPrmName = O599AppPrmName;
 					/* Using cursor ROLEAPPPRM5 */
