@@ -108,14 +108,10 @@ namespace Jalnora.Security.API {
 					A2RoleId = ROLEAPPPRM2_A2RoleId[0];
 					A1RepId = ROLEAPPPRM2_A1RepId[0];
 					A889RoleAppPrmToken = ROLEAPPPRM2_A889RoleAppPrmToken[0];
-					O599AppPrmName = A599AppPrmName;
-					O599AppPrmName = A599AppPrmName;
 					/* Using cursor ROLEAPPPRM4 */
 					pr_default.execute(2, new Object[] {A1RepId, A131AppId, A596AppPrmGUID});
 					A599AppPrmName = ROLEAPPPRM4_A599AppPrmName[0];
 					pr_default.close(2);
-					O599AppPrmName = A599AppPrmName;
-					A599AppPrmName = O599AppPrmName;
 					/* Using cursor ROLEAPPPRM5 */
 					pr_default.execute(3, new Object[] {A599AppPrmName, A1RepId, A2RoleId, A131AppId, A596AppPrmGUID, A889RoleAppPrmToken});
 					pr_default.close(3);
@@ -128,7 +124,6 @@ namespace Jalnora.Security.API {
 				pr_default.readNext(1);
 			}
 			pr_default.close(1);
-			pr_default.close(0);
 			pr_default.close(0);
 			pr_default.close(2);
 			cleanup();
@@ -171,7 +166,6 @@ namespace Jalnora.Security.API {
 			ROLEAPPPRM2_A1RepId = new int[1] ;
 			ROLEAPPPRM2_A889RoleAppPrmToken = new string[] {""} ;
 			A599AppPrmName = "";
-			O599AppPrmName = "";
 			ROLEAPPPRM4_A599AppPrmName = new string[] {""} ;
 			pr_default = new DataStoreProvider(context, new roleappprmloadredundancy__default(),
 				new Object[][] {
@@ -198,7 +192,6 @@ namespace Jalnora.Security.API {
 		private String A596AppPrmGUID ;
 		private String A889RoleAppPrmToken ;
 		private String A599AppPrmName ;
-		private String O599AppPrmName ;
 		private IGxDataStore dsGAM ;
 		private IGxDataStore dsDefault ;
 		private IDataStoreProvider pr_default ;
