@@ -151,7 +151,6 @@ namespace Jalnora.Security.API {
 		/// </summary>
 		public override void initialize( )
 		{
-			scmdbuf = "";
 			ROLEAPPPRM3_A1RepId = new int[1] ;
 			ROLEAPPPRM3_A2RoleId = new long[1] ;
 			ROLEAPPPRM3_A131AppId = new long[1] ;
@@ -185,7 +184,6 @@ namespace Jalnora.Security.API {
 			context.Gx_err = 0;
 		}
 
-		private String scmdbuf ;
 		private int A1RepId ;
 		private long A2RoleId ;
 		private long A131AppId ;

@@ -352,12 +352,9 @@ namespace Jalnora.Security.API {
 
 		public override void initialize( )
 		{
-			scmdbuf = "";
 			P00012_ASessionCount = new int[1] ;
 			P00023_ASessionHistoryCount = new int[1] ;
 			sSchemaVar = "";
-			sTableName = "";
-			sMySchemaName = "";
 			tablename = "";
 			ntablename = false;
 			schemaname = "";
@@ -366,7 +363,6 @@ namespace Jalnora.Security.API {
 			P00034_ntablename = new bool[] {false} ;
 			P00034_Aschemaname = new String[] {""} ;
 			P00034_nschemaname = new bool[] {false} ;
-			sMyColumnName = "";
 			columnname = "";
 			ncolumnname = false;
 			tabid = "";
@@ -404,11 +400,7 @@ namespace Jalnora.Security.API {
 		protected short ErrCode ;
 		protected int SessionCount ;
 		protected int SessionHistoryCount ;
-		protected String scmdbuf ;
 		protected String sSchemaVar ;
-		protected String sTableName ;
-		protected String sMySchemaName ;
-		protected String sMyColumnName ;
 		protected bool ntablename ;
 		protected bool nschemaname ;
 		protected bool ncolumnname ;
