@@ -236,10 +236,6 @@ namespace Jalnora.Security.API {
 			pr_default.execute(2, new Object[] {sTableName, sMySchemaName});
 			while ( (pr_default.getStatus(2) != 101) )
 			{
-				tablename = P00034_Atablename[0];
-				ntablename = P00034_ntablename[0];
-				schemaname = P00034_Aschemaname[0];
-				nschemaname = P00034_nschemaname[0];
 				isTableExist = true;
 				pr_default.readNext(2);
 			}
@@ -261,16 +257,6 @@ namespace Jalnora.Security.API {
 			pr_default.execute(3, new Object[] {sTableName, sMySchemaName, sMyColumnName});
 			while ( (pr_default.getStatus(3) != 101) )
 			{
-				tablename = P00045_Atablename[0];
-				ntablename = P00045_ntablename[0];
-				schemaname = P00045_Aschemaname[0];
-				nschemaname = P00045_nschemaname[0];
-				columnname = P00045_Acolumnname[0];
-				ncolumnname = P00045_ncolumnname[0];
-				tabid = P00045_Atabid[0];
-				ntabid = P00045_ntabid[0];
-				tabid1 = P00045_Atabid1[0];
-				ntabid1 = P00045_ntabid1[0];
 				isColumnExist = true;
 				pr_default.readNext(3);
 			}
@@ -355,30 +341,13 @@ namespace Jalnora.Security.API {
 			P00012_ASessionCount = new int[1] ;
 			P00023_ASessionHistoryCount = new int[1] ;
 			sSchemaVar = "";
-			tablename = "";
-			ntablename = false;
-			schemaname = "";
-			nschemaname = false;
 			P00034_Atablename = new String[] {""} ;
-			P00034_ntablename = new bool[] {false} ;
 			P00034_Aschemaname = new String[] {""} ;
-			P00034_nschemaname = new bool[] {false} ;
-			columnname = "";
-			ncolumnname = false;
-			tabid = "";
-			ntabid = false;
-			tabid1 = "";
-			ntabid1 = false;
 			P00045_Atablename = new String[] {""} ;
-			P00045_ntablename = new bool[] {false} ;
 			P00045_Aschemaname = new String[] {""} ;
-			P00045_nschemaname = new bool[] {false} ;
 			P00045_Acolumnname = new String[] {""} ;
-			P00045_ncolumnname = new bool[] {false} ;
 			P00045_Atabid = new String[] {""} ;
-			P00045_ntabid = new bool[] {false} ;
 			P00045_Atabid1 = new String[] {""} ;
-			P00045_ntabid1 = new bool[] {false} ;
 			pr_default = new DataStoreProvider(context, new reorg__default(),
 				new Object[][] {
 					new Object[] {
@@ -401,16 +370,6 @@ namespace Jalnora.Security.API {
 		protected int SessionCount ;
 		protected int SessionHistoryCount ;
 		protected String sSchemaVar ;
-		protected bool ntablename ;
-		protected bool nschemaname ;
-		protected bool ncolumnname ;
-		protected bool ntabid ;
-		protected bool ntabid1 ;
-		protected String tablename ;
-		protected String schemaname ;
-		protected String columnname ;
-		protected String tabid ;
-		protected String tabid1 ;
 		protected IGxDataStore dsGAM ;
 		protected IGxDataStore dsDefault ;
 		protected GxCommand RGZ ;
@@ -418,19 +377,12 @@ namespace Jalnora.Security.API {
 		protected int[] P00012_ASessionCount ;
 		protected int[] P00023_ASessionHistoryCount ;
 		protected String[] P00034_Atablename ;
-		protected bool[] P00034_ntablename ;
 		protected String[] P00034_Aschemaname ;
-		protected bool[] P00034_nschemaname ;
 		protected String[] P00045_Atablename ;
-		protected bool[] P00045_ntablename ;
 		protected String[] P00045_Aschemaname ;
-		protected bool[] P00045_nschemaname ;
 		protected String[] P00045_Acolumnname ;
-		protected bool[] P00045_ncolumnname ;
 		protected String[] P00045_Atabid ;
-		protected bool[] P00045_ntabid ;
 		protected String[] P00045_Atabid1 ;
-		protected bool[] P00045_ntabid1 ;
 	}
 
 	public partial class reorg__default : DataStoreHelperBase, IDataStoreHelper
